@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Steamworks;
 using Steamworks.Data;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.SceneManagement;
 
 /// <summary>

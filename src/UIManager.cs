@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using RengeGames.HealthBars;
 using TMPro;
 using Unity.Mathematics;
 using Unity.Netcode;
