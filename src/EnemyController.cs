@@ -242,7 +242,7 @@ public class EnemyController : NetworkBehaviour, IHealth
 
         foreach(PlayerController pc in pcs)
         {
-            if (pc.health.Value < 0) continue;
+            if (pc.health.Value <= 0) continue;
             playersAlive.Add(pc.gameObject);
         }
 
