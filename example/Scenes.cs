@@ -112,7 +112,7 @@ public static class Scenes
         var spawners = new[] { new Vector3(-8, 0, 25), new Vector3(8, 0, 25) }.Select((p, i) =>
             Add<EnemySpawner>(Make("EnemySpawner" + (i + 1), null, Origin + p), s => { s.spawnRadius = 4; s.spawnDelay = 3; })).ToArray();
 
-        var door = Make("Door", null, Origin + new Vector3(0, 0, -6));
+        var door = Make("Door", null, Origin + new Vector3(0, 0, -4));
         Add<NetworkObject>(door);
         Box(door, new Vector3(0, 1, 0), new Vector3(1.5f, 2, 0.2f));
         Add<Door>(door).doorHinge = Make("DoorHinge", door).transform;
