@@ -29,7 +29,7 @@ public class AdjustTimeScale : MonoBehaviour
         }
         else if (Input.GetAxis("Mouse ScrollWheel") < 0f) // backwards
         {
-            if (Time.timeScale >= 0.2f)
+            if (Math.Round(Time.timeScale, 2) >= 0.2)
             {
                
                 Time.timeScale -= 0.1f;
