@@ -154,8 +154,6 @@ namespace Unity.Netcode
     {
         static NetworkManager Manager => NetworkManager.Singleton;
         public bool IsServer => Manager != null && Manager.IsServer;
-        public bool IsClient => Manager != null && Manager.IsClient;
-        public bool IsHost => IsServer && IsClient;
 
         public NetworkObject NetworkObject
         {
@@ -245,7 +243,6 @@ namespace Unity.Netcode
 
     public interface IReaderWriter
     {
-        bool IsReader { get; }
         void SerializeValue(ref int value);
         void SerializeValue(ref float value);
     }
@@ -254,7 +251,6 @@ namespace Unity.Netcode
     {
         readonly TReaderWriter implementation;
         public BufferSerializer(TReaderWriter implementation) => this.implementation = implementation;
-        public bool IsReader => implementation.IsReader;
         public void SerializeValue(ref int value) => implementation.SerializeValue(ref value);
         public void SerializeValue(ref float value) => implementation.SerializeValue(ref value);
     }

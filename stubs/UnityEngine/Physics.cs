@@ -34,7 +34,7 @@ namespace UnityEngine
         }
     }
 
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0, VelocityChange = 2 }
 
     public class Rigidbody : Component
     {
@@ -47,13 +47,7 @@ namespace UnityEngine
         {
             if (isKinematic)
                 return;
-            velocity += mode switch
-            {
-                ForceMode.VelocityChange => force,
-                ForceMode.Impulse => force / mass,
-                ForceMode.Acceleration => force * Time.fixedDeltaTime,
-                _ => force / mass * Time.fixedDeltaTime,
-            };
+            velocity += mode == ForceMode.VelocityChange ? force : force / mass * Time.fixedDeltaTime;
         }
     }
 
