@@ -56,7 +56,8 @@ public static class Scenes
     static void SetPrivate(object target, string field, object value) =>
         target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 
-    static GameObject Prefab(Func<GameObject> build)
+    /// <summary>Builds prefabs and assets: objects outside any scene, never woken.</summary>
+    static T Prefab<T>(Func<T> build)
     {
         Engine.buildingPrefab = true;
         try { return build(); }
@@ -96,7 +97,7 @@ public static class Scenes
 
     public static void BuildGame()
     {
-        var content = new Content();
+        var content = Prefab(() => new Content());
 
         var network = Make("NetworkManager");
         var manager = Add<NetworkManager>(network);
@@ -203,7 +204,6 @@ public static class Scenes
 
         public Content()
         {
-            Engine.buildingPrefab = true;
             pistol = Weapon("Pistol", WeaponType.Pistol, false, 5, 12, 10, "p1", 0);
             rifle = Weapon("Rifle", WeaponType.Rifle, true, 10, 30, 8, "rifle", 0);
             rifle.canScope = true;
@@ -234,7 +234,6 @@ public static class Scenes
             crawler = Crawler();
             devil = Devil();
             towerItem.deployablePrefab = Tower();
-            Engine.buildingPrefab = false;
         }
 
         static WeaponScriptableObject Weapon(string name, WeaponType type, bool automatic, float fireRate, float magazine, float damage, string sound, float price)
