@@ -77,7 +77,7 @@ namespace UnityEngine
             {
                 invokes.Remove(call);
                 if (!call.owner.destroyed)
-                    Message(call.owner, call.method, null, true);
+                    Message(call.owner, call.method);
             }
             foreach (var co in coroutines.ToList())
                 if (co.owner.destroyed || !co.owner.gameObject.activeInHierarchy)
@@ -177,10 +177,10 @@ namespace UnityEngine
             return methods[key] = found;
         }
 
-        /// <summary>Calls a message by name; an exception is logged and the loop goes on.</summary>
-        internal static void Message(MonoBehaviour mb, string name, object value = null, bool withValue = false)
+        /// <summary>Calls a message by name, with the value where it takes one; an exception is logged and the loop goes on.</summary>
+        internal static void Message(MonoBehaviour mb, string name, object value = null)
         {
-            var method = withValue ? Find(mb.GetType(), name, 1) : null;
+            var method = value != null ? Find(mb.GetType(), name, 1) : null;
             object[] args = method != null ? new[] { value } : null;
             method ??= Find(mb.GetType(), name, 0);
             if (method == null)

@@ -151,7 +151,7 @@ namespace UnityEngine
         {
             foreach (var mb in components.OfType<MonoBehaviour>().ToList())
                 if (!mb.destroyed)
-                    Engine.Message(mb, methodName, value, true);
+                    Engine.Message(mb, methodName, value);
         }
     }
 
