@@ -136,6 +136,8 @@ public static class Program
             Console.WriteLine($"  projectile {projectile.name}: position {projectile.transform.position}");
         foreach (var tower in Object.FindObjectsOfType<Tower>())
             Console.WriteLine($"  tower {tower.name}: position {tower.transform.position} health {tower.health}");
+        foreach (var door in Object.FindObjectsOfType<Door>())
+            Console.WriteLine($"  door {door.name}: {(door.isOpen.Value ? "open" : "closed")}, hinge at {door.doorHinge.localRotation.eulerAngles.y:0.#} degrees");
         foreach (var sound in Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying))
             Console.WriteLine($"  sound {sound.clip.name} at {sound.transform.position}");
         foreach (var effect in Object.FindObjectsOfType<Transform>().Where(t => t.name.StartsWith("FX_")))
