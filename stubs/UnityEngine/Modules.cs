@@ -113,7 +113,7 @@ namespace UnityEngine.AI
             if (isStopped)
                 return;
             velocity = desiredVelocity;
-            transform.position += dir * Mathf.Min(speed * dt, distance - stoppingDistance);
+            transform.position += dir * Mathf.Min(speed * dt, distance);
             transform.rotation = Quaternion.LookRotation(dir);
         }
     }
