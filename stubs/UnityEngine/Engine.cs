@@ -50,8 +50,6 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> Live() => objects.Where(g => !g.destroyed).ToList();
 
-        static IEnumerable<MonoBehaviour> Running() => Live().Where(g => g.activeInHierarchy)
-            .SelectMany(g => g.components.OfType<MonoBehaviour>().ToList());
 
         /// <summary>One frame: Start, FixedUpdate and physics, Update, engine parts, timers, end of frame.</summary>
         public static void Frame()
@@ -63,15 +61,15 @@ namespace UnityEngine
             while (fixedTime >= Time.fixedDeltaTime - 1e-5f)
             {
                 fixedTime -= Time.fixedDeltaTime;
-                foreach (var mb in Running().Where(Ready))
+                foreach (var mb in Running<MonoBehaviour>().Where(Ready))
                     Message(mb, "FixedUpdate");
                 Physics.Step(Time.fixedDeltaTime);
             }
-            foreach (var mb in Running().Where(Ready))
+            foreach (var mb in Running<MonoBehaviour>().Where(Ready))
                 Message(mb, "Update");
-            foreach (var part in Running<Animator>())
+            foreach (var part in Running<Animator>().Where(a => a.enabled))
                 part.Tick(Time.deltaTime);
-            foreach (var part in Running<AI.NavMeshAgent>())
+            foreach (var part in Running<AI.NavMeshAgent>().Where(a => a.enabled))
                 part.Tick(Time.deltaTime);
             foreach (var call in invokes.Where(i => i.at <= Time.time).ToList())
             {
@@ -89,8 +87,9 @@ namespace UnityEngine
             Input.Clear();
         }
 
-        static IEnumerable<T> Running<T>() where T : Behaviour => Live().Where(g => g.activeInHierarchy)
-            .SelectMany(g => g.components.OfType<T>().ToList()).Where(b => b.enabled && !b.destroyed);
+        /// <summary>The live components of type T on active objects of the loaded scenes.</summary>
+        internal static IEnumerable<T> Running<T>() => Live().Where(g => g.activeInHierarchy)
+            .SelectMany(g => g.components.Where(c => !c.destroyed).OfType<T>().ToList());
 
         static bool Ready(MonoBehaviour mb) => mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy;
 
@@ -98,7 +97,7 @@ namespace UnityEngine
         {
             while (true)
             {
-                var pending = Running().Where(mb => mb.awoken && !mb.started && mb.enabled && !mb.destroyed).ToList();
+                var pending = Running<MonoBehaviour>().Where(mb => mb.awoken && !mb.started && mb.enabled && !mb.destroyed).ToList();
                 if (pending.Count == 0)
                     return;
                 foreach (var mb in pending)
@@ -124,7 +123,7 @@ namespace UnityEngine
                 LoadNow(index);
             }
             if (Application.isQuitting)
-                foreach (var mb in Running())
+                foreach (var mb in Running<MonoBehaviour>())
                     Message(mb, "OnApplicationQuit");
         }
 

@@ -50,11 +50,7 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return Engine.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components)
-                .OfType<T>().Where(c => !c.destroyed).ToArray();
-        }
+        public static T[] FindObjectsOfType<T>() where T : Object => Engine.Running<T>().ToArray();
     }
 
     public sealed class GameObject : Object

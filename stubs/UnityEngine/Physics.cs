@@ -65,8 +65,8 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         internal static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        static List<Collider> Colliders(int layerMask) => Engine.Live().Where(g => g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0)
-            .SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live).ToList();
+        static List<Collider> Colliders(int layerMask) =>
+            Engine.Running<Collider>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0).ToList();
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
@@ -138,7 +138,7 @@ namespace UnityEngine
         {
             var all = Colliders(AllLayers);
             var solid = all.Where(c => !c.isTrigger).ToList();
-            foreach (var rb in Engine.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
+            foreach (var rb in Engine.Running<Rigidbody>().ToList())
             {
                 if (rb.isKinematic || rb.destroyed)
                     continue;
