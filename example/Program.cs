@@ -84,6 +84,8 @@ public static class Program
             case "set":
                 Set(w[1], string.Join(" ", w[2..]));
                 break;
+            case "peer" when NetworkManager.Singleton == null || !NetworkManager.Singleton.IsServer:
+                throw new ArgumentException("no host is running here");
             case "peer" when w[1] == "join":
                 Console.WriteLine("peer joined as client " + NetworkManager.Singleton.AcceptRemoteClient());
                 break;

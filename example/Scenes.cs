@@ -151,6 +151,7 @@ public static class Scenes
         Add<NetworkObject>(gameManagerObject);
         var game = Add<GameManager>(gameManagerObject);
         game.uiManager = ui;
+        game.disableWaveSpawning = Environment.GetEnvironmentVariable("TIMED_MATCH") == "1";
         game.respawnPoints = respawnPoints.Select(r => r.transform).ToArray();
         game.starterWeapons = new List<WeaponScriptableObject> { content.pistol, content.rifle, content.shotgun };
         game.allWeapons = new List<WeaponScriptableObject> { content.pistol, content.rifle, content.shotgun, content.marksmanRifle };
