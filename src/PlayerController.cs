@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 public class PlayerController : NetworkBehaviour, IHealth
 {
@@ -548,9 +549,9 @@ public class PlayerController : NetworkBehaviour, IHealth
             {
                 GameManager.instance.SpawnSoundTargetedClientRPC("kill_player", Vector3.zero, originID);
 
-                GameManager.instance.SpawnEffect("gold", GameManager.instance.players[(int)originID].transform.position + Vector3.up * 1.8f, true);
+                GameManager.instance.SpawnEffect("gold", GameManager.instance.players.Find(p => p.GetComponent<NetworkObject>().OwnerClientId == originID).transform.position + Vector3.up * 1.8f, true);
 
-                GameManager.instance.AddGold((int)originID, GameManager.instance.playerMatchInfos[(int)OwnerClientId].gold);
+                GameManager.instance.AddGold((int)originID, GameManager.instance.playerMatchInfos.First(p => p.clientID == (int)OwnerClientId).gold);
             }
 
             GameManager.instance.IncrementScore((int)originID);

@@ -90,9 +90,9 @@ public class CombatTests : Play
     public void KillingARemotePlayerTakesItsGold()
     {
         Host();
-        Do("peer join", "wait 0.2");
+        Do("peer join", "peer join", "wait 0.2", "peer leave 1");
         var victim = Game.pcs[1];
-        Game.AddGold(1, 40);
+        Game.AddGold(2, 40);
         victim.transform.position = Me.transform.position + new Vector3(0, 0, 5);
         Look(0, -1.5f);
         for (int i = 0; i < 3 && victim.health.Value > 0; i++)
