@@ -32,7 +32,7 @@ public class SteamLobbyTests : Play
     {
         SignIn("Bob");
         using var owner = Owner("Alice");
-        for (int i = 0; i < 200 && SteamMatchmaking.LobbyList.RequestAsync().Result.Length == 0; i++)
+        for (int i = 0; i < 200 && SteamMatchmaking.LobbyList.RequestAsync().Result.FirstOrDefault().GetData("lobby_name") == ""; i++)
             System.Threading.Thread.Sleep(100);
         Do("click ServerBrowser RefreshLobbyList", "wait 0.1", "click ServerListUIElement SelectThis 0");
         Assert.Equal("Alice's lobby", Text("LobbyTitle"));
