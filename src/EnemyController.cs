@@ -246,6 +246,7 @@ public class EnemyController : NetworkBehaviour, IHealth
             playersAlive.Add(pc.gameObject);
         }
 
+        if (playersAlive.Count == 0) return;
         target = FindClosest(playersAlive);
 
         navAgent.destination = target.transform.position;

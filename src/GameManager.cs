@@ -126,7 +126,8 @@ public class GameManager : NetworkBehaviour
 
     public PlayerMatchInfo FetchLocalPlayerMatchInfo()
     {
-        return playerMatchInfos[GetLocalPlayerMatchInfoIndex()];
+        int index = GetLocalPlayerMatchInfoIndex();
+        return index < 0 ? new PlayerMatchInfo() : playerMatchInfos[index];
     }
 
     public void IncrementScore(int playerIndex)

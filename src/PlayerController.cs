@@ -212,7 +212,8 @@ public class PlayerController : NetworkBehaviour, IHealth
             curTargetSpread *= curGun.scopedSpreadMultiplier;
         curSpread = Mathf.Lerp(curSpread, curTargetSpread, Time.deltaTime * curGun.spreadDecay);
         curSpread = Mathf.MoveTowards(curSpread, curTargetSpread, Time.deltaTime * curGun.spreadLinearFalloff);
-        curSpread = Mathf.MoveTowards(curSpread, curTargetSpread, Time.deltaTime * (curTargetSpread / curSpread) * curGun.spreadExponentialFalloff);
+        if (curSpread != curTargetSpread)
+            curSpread = Mathf.MoveTowards(curSpread, curTargetSpread, Time.deltaTime * (curTargetSpread / curSpread) * curGun.spreadExponentialFalloff);
 
         float convertedSpread = 5;
         GameManager.instance.uiManager.crosshairController.SetCrosshairSpread(curSpread * convertedSpread);
@@ -437,6 +438,7 @@ public class PlayerController : NetworkBehaviour, IHealth
         isDead = true;
         if(IsLocalPlayer)
         {
+            StopCoroutine("HurtFlash");
             GameManager.instance.Invoke("RespawnPlayer", 3f);
             GameManager.instance.uiManager.SetDeathOverlay(new Color(0.5f, 0.5f, 0.5f, 0.8f));
         }
@@ -552,9 +554,9 @@ public class PlayerController : NetworkBehaviour, IHealth
                 GameManager.instance.SpawnEffect("gold", GameManager.instance.players.Find(p => p.GetComponent<NetworkObject>().OwnerClientId == originID).transform.position + Vector3.up * 1.8f, true);
 
                 GameManager.instance.AddGold((int)originID, GameManager.instance.playerMatchInfos.First(p => p.clientID == (int)OwnerClientId).gold);
-            }
 
-            GameManager.instance.IncrementScore((int)originID);
+                GameManager.instance.IncrementScore((int)originID);
+            }
         }
     }
 

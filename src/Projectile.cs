@@ -16,6 +16,7 @@ public class Projectile : NetworkBehaviour
     [HideInInspector] public bool isTracking = false;
     private Transform trackTransform;
     private Rigidbody rb;
+    private bool hasDetonated;
 
     void Start()
     {
@@ -47,7 +48,7 @@ public class Projectile : NetworkBehaviour
     {
         // A tracked projectile never detonates, so contact with its carrier cannot set it off
         // early.
-        if (IsServer && !isTracking)
+        if (IsServer && !isTracking && !hasDetonated)
         {
             Detonate();
         }
@@ -55,6 +56,7 @@ public class Projectile : NetworkBehaviour
 
     private void Detonate()
     {
+        hasDetonated = true;
         var targets = MF.DamageCast(transform.position, explosionRadius, targetPlayers);
 
         foreach (var target in targets)
@@ -63,7 +65,7 @@ public class Projectile : NetworkBehaviour
             target.TakeDamage(damage, NetworkManager.Singleton.LocalClientId);
         }
 
-        GameManager.instance.SpawnEffect("explosion", transform.position, true);
+        GameManager.instance.SpawnEffect(vfxID, transform.position, true);
         Destroy(gameObject);
     }
 
@@ -81,5 +83,6 @@ public class Projectile : NetworkBehaviour
         rb.AddForce(dir.normalized * speed, ForceMode.VelocityChange);
 
         this.damage = damage;
+        targetPlayers = targetType;
     }
 }

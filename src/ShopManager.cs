@@ -50,7 +50,7 @@ public class ShopManager : MonoBehaviour
     public void BuyItem(ShopItemSO item)
     {
         int id = GameManager.instance.GetLocalPlayerMatchInfoIndex();
-        if(item.value > GameManager.instance.playerMatchInfos[id].gold)
+        if(item.value > GameManager.instance.FetchLocalPlayerMatchInfo().gold)
         {
             Debug.Log("Not enough gold to buy!");
             return;

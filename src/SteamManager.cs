@@ -154,11 +154,15 @@ public class SteamManager : MonoBehaviour
         }
     }
 
-    public void JoinLobby(Steamworks.Data.Lobby lobby)
+    public async void JoinLobby(Steamworks.Data.Lobby lobby)
     {
 
-        // Join is not awaited; the fixed 2 second Invoke stands in for waiting on it.
-        lobby.Join();
+        RoomEnter result = await lobby.Join();
+        if (result != RoomEnter.Success)
+        {
+            Debug.Log("Failed to join lobby: " + result);
+            return;
+        }
 
         curLobby = lobby;
 

@@ -48,7 +48,7 @@ public class Tower : NetworkBehaviour
     {
         if (!IsServer) return;
 
-        if (curTarget == null)
+        if (curTarget == null || Vector3.Distance(transform.position, curTarget.transform.position) > baseRange)
         {
             curTarget = ScanForTargets();
         }
@@ -98,7 +98,7 @@ public class Tower : NetworkBehaviour
             if (seenTargets.Contains(colRoot))
                 continue;
 
-            if (Physics.Raycast(shootPoint.position, colliders[i].transform.root.position - shootPoint.position, out RaycastHit hit, 1000, blockingLayers))
+            if (Physics.Raycast(shootPoint.position, colliders[i].transform.root.position - shootPoint.position, out RaycastHit hit, 1000, blockingLayers) && hit.transform.root.gameObject == colRoot)
             {
                 seenTargets.Add(colRoot);
             }

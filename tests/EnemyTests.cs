@@ -39,6 +39,9 @@ public class EnemyTests : Play
         other.health.Value = 0;
         Do("wait 2");
         Assert.True(crawler.transform.position.z < Scenes.Origin.z + 20);
+        Me.health.Value = 0;
+        Do("wait 0.5");
+        Assert.DoesNotContain("NullReferenceException", Log);
     }
 
     [Fact]
@@ -73,13 +76,17 @@ public class EnemyTests : Play
         Host();
         var hit = Spawn<EnemyController>(Crawler, new Vector3(0, 0, 10));
         var near = Spawn<EnemyController>(Crawler, new Vector3(2, 0, 10));
+        var beside = Spawn<EnemyController>(Crawler, new Vector3(0.9f, 0, 10));
         var far = Spawn<EnemyController>(Crawler, new Vector3(-6, 0, 10));
         var projectile = Spawn<Projectile>(Devil.GetComponent<DevilController>().devilProjectilePrefab, new Vector3(0, 0.5f, 6));
         projectile.transform.localScale = Vector3.one;
         projectile.Init(Vector3.forward, 10, 10);
+        var playersOnly = Spawn<Projectile>(Devil.GetComponent<DevilController>().devilProjectilePrefab, new Vector3(-6, 0.5f, 6));
+        playersOnly.transform.localScale = Vector3.one;
+        playersOnly.Init(Vector3.forward, 10, 10, MF.TargetType.Player);
         Do("wait 0.5");
-        Assert.True(projectile == null);
-        Assert.Equal((10, 10, 20), (hit.health.Value, near.health.Value, far.health.Value));
+        Assert.True(projectile == null && playersOnly == null);
+        Assert.Equal((10, 10, 10, 20), (hit.health.Value, beside.health.Value, near.health.Value, far.health.Value));
         Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "FX_explosion(Clone)");
     }
 
@@ -90,7 +97,12 @@ public class EnemyTests : Play
         var tower = Spawn<Tower>(Game.allDeployables[0].deployablePrefab, new Vector3(0, 0, 2));
         var crawler = Spawn<EnemyController>(Crawler, new Vector3(6, 0, 14));
         Spawn<EnemyController>(Crawler, new Vector3(0, 0, 19.5f));
+        var hidden = Spawn<EnemyController>(Crawler, new Vector3(-6, 0, 10));
+        var wall = new GameObject("Wall") { layer = Scenes.LevelLayer };
+        wall.transform.position = Scenes.Origin + new Vector3(-3, 1, 6.4f);
+        wall.AddComponent<BoxCollider>().size = new Vector3(1.5f, 2, 1.5f);
         crawler.GetComponent<UnityEngine.AI.NavMeshAgent>().speed = 0;
+        hidden.GetComponent<UnityEngine.AI.NavMeshAgent>().speed = 0;
         Do("wait 0.5");
         Assert.True(Vector3.Dot(tower.shootPoint.forward, (crawler.transform.position - tower.shootPoint.position).normalized) > 0.99f);
         Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "MuzzleFlash(Clone)");

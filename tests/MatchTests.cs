@@ -85,6 +85,9 @@ public class MatchTests : Play
         Assert.InRange(Game.uiManager.playerStaminabar.sizeDelta.x, 70, 72);
         Do("input Fire 1", "input Fire 0", "wait 0.02");
         Assert.True(Game.uiManager.crosshairController.crosshairParts[0].localPosition.y > 3 + 5 * 1);
+        Me.curGun.baseSpread = 0;
+        Do("wait 1");
+        Assert.Equal(3, Game.uiManager.crosshairController.crosshairParts[0].localPosition.y);
     }
 
     [Fact]

@@ -46,9 +46,10 @@ public class PlayerTests : Play
         Assert.Equal(new Color(1, 0, 0, 0.1f), Game.uiManager.deathOverlayUI.color);
         Do("wait 0.5");
         Me.TakeDamage(15, 0, false);
-        Do("wait 0.02");
+        Do("wait 0.2");
         Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 0.8f), Game.uiManager.deathOverlayUI.color);
         Assert.True(Me.isDead);
+        Assert.Equal(0, Game.playerMatchInfos[0].score);
         Do("wait 3.1");
         Assert.False(Me.isDead);
         Assert.Equal(20, Me.health.Value);

@@ -55,6 +55,17 @@ public class SteamLobbyTests : Play
     }
 
     [Fact]
+    public void JoiningAFullLobbyStaysInTheMenu()
+    {
+        SignIn("Alice");
+        var lobby = SteamMatchmaking.CreateLobbyAsync(1).Result.Value;
+        lobby.SetPublic();
+        Do("click ServerBrowser RefreshLobbyList", "wait 0.1", "click ServerListUIElement SelectThis 0", "click ServerBrowser JoinSelectedLobby", "wait 2.1");
+        Assert.Equal(0, Engine.activeScene);
+        Assert.Contains("Failed to join lobby: Full", Log);
+    }
+
+    [Fact]
     public void ClientStartFailsWithoutAnOpenLobby()
     {
         SignIn("Bob");

@@ -202,6 +202,9 @@ namespace UnityEngine
             return co;
         }
 
+        internal static void StopCoroutine(MonoBehaviour owner, string methodName) =>
+            coroutines.RemoveAll(co => co.owner == owner && co.methodName == methodName);
+
         static void Step(Coroutine co)
         {
             try

@@ -191,8 +191,12 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName)
         {
-            return StartCoroutine((IEnumerator)Engine.Find(GetType(), methodName, 0).Invoke(this, null));
+            var co = StartCoroutine((IEnumerator)Engine.Find(GetType(), methodName, 0).Invoke(this, null));
+            co.methodName = methodName;
+            return co;
         }
+
+        public void StopCoroutine(string methodName) => Engine.StopCoroutine(this, methodName);
     }
 
     public class ScriptableObject : Object
@@ -204,6 +208,7 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
+        internal string methodName;
         internal float resumeAt;
     }
 
