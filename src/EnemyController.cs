@@ -255,20 +255,20 @@ public class EnemyController : NetworkBehaviour, IHealth
     private GameObject FindClosest(List<GameObject> a)
     {
         float closestDistance = Mathf.Infinity;
-        GameObject closestTransform = null;
+        GameObject closestObject = null;
 
-        foreach(GameObject trans in a)
+        foreach(GameObject obj in a)
         {
-            float curlDistance = Vector3.Distance(transform.position, trans.transform.position);
+            float curDistance = Vector3.Distance(transform.position, obj.transform.position);
 
-            if(curlDistance < closestDistance)
+            if(curDistance < closestDistance)
             {
-                closestDistance = curlDistance;
-                closestTransform = trans;
+                closestDistance = curDistance;
+                closestObject = obj;
             }
         }
 
-        return closestTransform;
+        return closestObject;
     }
 
     private void Die()

@@ -105,23 +105,23 @@ public class Tower : NetworkBehaviour
         }
 
         float closestDistance = Mathf.Infinity;
-        int closestTransform = -1;
+        int closestIndex = -1;
 
         for (int i = 0; i < seenTargets.Count; i++)
         {
-            float curlDistance = Vector3.Distance(transform.position, seenTargets[i].transform.position);
+            float curDistance = Vector3.Distance(transform.position, seenTargets[i].transform.position);
 
-            if (curlDistance < closestDistance)
+            if (curDistance < closestDistance)
             {
-                closestDistance = curlDistance;
-                closestTransform = i;
+                closestDistance = curDistance;
+                closestIndex = i;
             }
         }
 
-        if (closestTransform == -1)
+        if (closestIndex == -1)
             return null;
 
-        return seenTargets[closestTransform];
+        return seenTargets[closestIndex];
     }
 
     private void SimpleAim()
