@@ -41,8 +41,7 @@ public class SettingsManager : MonoBehaviour
         string dataPath = Application.persistentDataPath + "/GameSettings.json";
         if (File.Exists(dataPath))
         {
-            GameSettings tempData = JsonUtility.FromJson<GameSettings>(File.ReadAllText(dataPath));
-            gameSettings = tempData;
+            gameSettings = JsonUtility.FromJson<GameSettings>(File.ReadAllText(dataPath));
         }
         UpdateGameSettingsUI();
     }

@@ -136,9 +136,7 @@ public class Tower : NetworkBehaviour
         yRot.rotation = Quaternion.RotateTowards(yRot.rotation, targetYRot, rotationSpeed * Time.deltaTime);
 
 
-        Vector3 vec3 = targetPos;
-
-        float result = -Mathf.Atan(vec3.y / vec3.magnitude) * Mathf.Rad2Deg;
+        float result = -Mathf.Atan(targetPos.y / targetPos.magnitude) * Mathf.Rad2Deg;
 
         targetXRot = Quaternion.Euler(Vector3.right * result);
 
